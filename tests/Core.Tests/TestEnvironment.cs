@@ -1,7 +1,14 @@
 using Core.SettingService;
 using Core.StaticConfig;
 using FuncLib.PublicService;
+using Core.JobServices;
+using Core.WeChatServices;
+using FuncLib.TemService;
+using ModelService;
 using System;
+using System.Collections.Generic;
+using System.Threading;
+using Xunit;
 using System.Drawing;
 using System.IO;
 using System.IO.Compression;
@@ -34,6 +41,7 @@ namespace Core.Tests
         public static void ResetEmulator()
         {
             Environment.SetEnvironmentVariable("MEmu_Path", EmulatorBin);
+            WeChatConfig.ActionDelay = 0;
             if (Directory.Exists(State))
             {
                 Directory.Delete(State, true);
@@ -53,6 +61,51 @@ namespace Core.Tests
             {
                 writer.Write("<manifest package=\"" + WeChatConfig.Package + "\" />");
             }
+        }
+
+        /// <summary>
+        /// A running emulator, with WeChat installed when asked.
+        /// </summary>
+        public static void StartDevice(bool installWeChat)
+        {
+            ResetEmulator();
+            XiaoYaoService.Run();
+            XiaoYaoService.Binding();
+            if (installWeChat)
+            {
+                WriteWeChatApk();
+                WeChatService.SetupWeChatApk();
+            }
+        }
+
+        /// <summary>
+        /// Starts the job as its page does and waits for the end of the run; whileRunning is
+        /// called once the run has started. Gives the job's log lines.
+        /// </summary>
+        public static List<string> RunJob<TJob>(Action whileRunning = null) where TJob : JobRunner<TJob>, new()
+        {
+            var logs = new List<string>();
+            var done = new ManualResetEventSlim();
+            bool started = false;
+            OutLog log = t => { lock (logs) { logs.Add(t); } };
+            DelegateRunStatusChange status = running => { if (running) { started = true; } else { done.Set(); } };
+            JobRunner<TJob>.Outlog += log;
+            JobRunner<TJob>.RunStatusChange += status;
+            try
+            {
+                JobRunner<TJob>.Start();
+                if (started)
+                {
+                    whileRunning?.Invoke();
+                    Assert.True(done.Wait(60000), "the run did not end");
+                }
+            }
+            finally
+            {
+                JobRunner<TJob>.Outlog -= log;
+                JobRunner<TJob>.RunStatusChange -= status;
+            }
+            return logs;
         }
 
         public static string[] Commands()

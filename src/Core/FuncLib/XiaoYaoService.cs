@@ -10,6 +10,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Xml.Linq;
 
 namespace FuncLib.TemService
@@ -163,7 +164,7 @@ namespace FuncLib.TemService
 
         public static void Tap(Point point)
         {
-            Shell(string.Format("input tap {0} {1}", point.X, point.Y));
+            Act(string.Format("input tap {0} {1}", point.X, point.Y));
         }
 
         /// <summary>
@@ -171,12 +172,12 @@ namespace FuncLib.TemService
         /// </summary>
         public static void Swipe(Point from, Point to, int milliseconds)
         {
-            Shell(string.Format("input swipe {0} {1} {2} {3} {4}", from.X, from.Y, to.X, to.Y, milliseconds));
+            Act(string.Format("input swipe {0} {1} {2} {3} {4}", from.X, from.Y, to.X, to.Y, milliseconds));
         }
 
         public static void Back()
         {
-            Shell("input keyevent 4");
+            Act("input keyevent 4");
         }
 
         /// <summary>
@@ -184,7 +185,7 @@ namespace FuncLib.TemService
         /// </summary>
         public static void InputText(string text)
         {
-            Shell("am broadcast -a ADB_INPUT_TEXT --es msg '" + text.Replace("'", "'\\''") + "'");
+            Act("am broadcast -a ADB_INPUT_TEXT --es msg '" + text.Replace("'", "'\\''") + "'");
         }
 
         /// <summary>
@@ -192,7 +193,7 @@ namespace FuncLib.TemService
         /// </summary>
         public static bool StartActivity(string component)
         {
-            return Shell("am start -n " + component).Contains("Starting");
+            return Act("am start -n " + component).Contains("Starting");
         }
 
         public static void Push(string local, string remote)
@@ -230,6 +231,16 @@ namespace FuncLib.TemService
             {
                 File.Delete(local);
             }
+        }
+
+        /// <summary>
+        /// A command that changes the screen, then the pause the screen needs to follow.
+        /// </summary>
+        private static string Act(string command)
+        {
+            string output = Shell(command);
+            Thread.Sleep(WeChatConfig.ActionDelay);
+            return output;
         }
 
         #endregion

@@ -20,6 +20,11 @@ namespace Core.StaticConfig
         public const string ContactsPackage = "com.android.providers.contacts";
         public const string PicturesPath = "/sdcard/Pictures/";
 
+        /// <summary>
+        /// Milliseconds the screen is given after each tap, swipe, key or text.
+        /// </summary>
+        public static int ActionDelay = 800;
+
         #endregion
 
         #region 微信
@@ -86,7 +91,7 @@ namespace Core.StaticConfig
         public static readonly Point MoreMenu = new Point(670, 90);
         public static readonly Point MenuSendToFriend = new Point(360, 1000);
         public static readonly Point MenuShareMoments = new Point(360, 1100);
-        public static readonly Point SelectGroupChat = new Point(360, 260);
+        public static readonly Point SelectGroupChat = new Point(360, 180);
         public static readonly Point SelectFirstContact = new Point(360, 400);
         public static readonly Point ConfirmSend = new Point(540, 760);
 
