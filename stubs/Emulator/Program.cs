@@ -26,7 +26,7 @@ namespace Emulator
 
         private static int Main(string[] args)
         {
-            Directory.CreateDirectory(State);
+            Directory.CreateDirectory(Path.Combine(State, "sdcard"));
             Console.OutputEncoding = new UTF8Encoding(false);
             string tool = Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location).ToLowerInvariant();
             File.AppendAllText(StateFile("commands.log"), tool + " " + string.Join(" ", args) + "\n");
