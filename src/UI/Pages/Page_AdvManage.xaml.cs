@@ -30,10 +30,10 @@ namespace UI.Pages
             Time_AdvStatus.Start();
             // Command mode sets WindowSreenStyle to true and clipboard mode sets it to false.
             this.rdo_Screen_Command.Click += new RoutedEventHandler((sender, e) => {
-                SettingService.SoftSetting.Setting.WindowSreenStyle = true;
+                Core.SettingService.SoftSetting.Setting.WindowSreenStyle = true;
             });
             this.rdo_Screen_Clipboard.Click += new RoutedEventHandler((sender, e) => {
-                SettingService.SoftSetting.Setting.WindowSreenStyle = false;
+                Core.SettingService.SoftSetting.Setting.WindowSreenStyle = false;
             });
         }
 

@@ -280,7 +280,7 @@ namespace UI.Pages
                 }; //消息清空事件
             this.SelectMod_Message.SelectionChanged += (sender, e) =>
                 {
-                    SoftSetting.Setting.Circle_MsgSelectMod = ((SelectedItemBindEnum<EnumerationSelectMod>)SelectMod_Message.SelectedItem).SelectedEnum;
+                    SoftSetting.Setting.Share_MsgSelectMod = ((SelectedItemBindEnum<EnumerationSelectMod>)SelectMod_Message.SelectedItem).SelectedEnum;
                 }; //消息选取方式更改事件
 
 

@@ -161,7 +161,7 @@ namespace WeChat.Login
         }
         private void btn_Close_Click(object sender, RoutedEventArgs e) 
         { 
-
+            this.Close();
         }
     }
 }
