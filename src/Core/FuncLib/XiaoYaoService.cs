@@ -94,12 +94,13 @@ namespace FuncLib.TemService
                     string local = Path.GetTempFileName();
                     Shell("screencap -p /sdcard/screenshot.png");
                     Pull("/sdcard/screenshot.png", local);
+                    Bitmap copy;
                     using (var image = new Bitmap(local))
                     {
-                        var copy = new Bitmap(image);
-                        File.Delete(local);
-                        return copy;
+                        copy = new Bitmap(image);
                     }
+                    File.Delete(local);
+                    return copy;
                 }
                 return CopyWindow();
             }
