@@ -46,14 +46,16 @@ namespace Core.WeChatServices
             XiaoYaoService.StartActivity(WeChatConfig.LauncherUI);
             XiaoYaoService.Tap(WeChatConfig.ContactsTab);
             var seen = new HashSet<string>();
+            var list = XiaoYaoService.DumpUI();
             while (true)
             {
                 step();
-                var next = ContactNodes(XiaoYaoService.DumpUI()).FirstOrDefault(t => !seen.Contains(Text(t)));
+                var next = ContactNodes(list).FirstOrDefault(t => !seen.Contains(Text(t)));
                 if (next == null)
                 {
                     XiaoYaoService.Swipe(WeChatConfig.ScrollFrom, WeChatConfig.ScrollTo, 500);
-                    if (ContactNodes(XiaoYaoService.DumpUI()).All(t => seen.Contains(Text(t))))
+                    list = XiaoYaoService.DumpUI();
+                    if (ContactNodes(list).All(t => seen.Contains(Text(t))))
                     {
                         return;
                     }
@@ -74,9 +76,11 @@ namespace Core.WeChatServices
                 };
                 onFriend(friend, nodes.Count(t => (string)t.Attribute("resource-id") == WeChatConfig.ProfileAlbumImageId));
                 // A deleted friend's profile closes by itself.
-                if (!ContactNodes(XiaoYaoService.DumpUI()).Any())
+                list = XiaoYaoService.DumpUI();
+                if (!ContactNodes(list).Any())
                 {
                     XiaoYaoService.Back();
+                    list = XiaoYaoService.DumpUI();
                 }
             }
         }
