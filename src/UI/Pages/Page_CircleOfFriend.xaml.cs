@@ -177,9 +177,17 @@ namespace UI.Pages
             this.btn_Start.Click += (sender, e) =>
             {
                  
-                // This runs on both start and stop. Text that is not a whole number throws
-                // FormatException here, before any service is called.
-                this.FormToSet();
+                // This runs on both start and stop. Text that is not a whole number is reported
+                // here, before any service is called.
+                try
+                {
+                    this.FormToSet();
+                }
+                catch (Exception ex) when (ex is FormatException || ex is OverflowException)
+                {
+                    MsgBox.Show(MsgBoxType.Warning, OwnerWindow, "请输入有效的整数");
+                    return;
+                }
 
                 // The button caption doubles as the run state: RunStatusChange sets it to "停止"
                 // only while a run is active.

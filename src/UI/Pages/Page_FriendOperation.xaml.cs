@@ -127,9 +127,17 @@ namespace UI.Pages
 
             btn_Start.Click += (s, e) =>
             {
-                // Settings are saved on both start and stop. Both boxes must hold integer text, or
-                // Convert.ToInt32 throws before the job is touched.
-                FormToSet();
+                // Settings are saved on both start and stop. Both boxes must hold integer text;
+                // otherwise the user is told and the job is not touched.
+                try
+                {
+                    FormToSet();
+                }
+                catch (Exception ex) when (ex is FormatException || ex is OverflowException)
+                {
+                    MsgBox.Show(MsgBoxType.Warning, OwnerWindow, "请输入有效的整数");
+                    return;
+                }
 
                 // The button caption doubles as the run-state flag. RunStatusChange sets "停止发送"
                 // while a job runs, so both caption strings must stay in sync with that method.

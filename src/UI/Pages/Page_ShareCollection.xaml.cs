@@ -143,7 +143,15 @@ namespace UI.Pages
 
             this.btn_Start.Click += (sender, e) =>
             {
-                FormToSet();
+                try
+                {
+                    FormToSet();
+                }
+                catch (Exception ex) when (ex is FormatException || ex is OverflowException)
+                {
+                    MsgBox.Show(MsgBoxType.Warning, OwnerWindow, "请输入有效的整数");
+                    return;
+                }
                 if (this.btn_Start.Content.ToString() != "停止分享")
                 {
                     //开始任务
