@@ -125,7 +125,13 @@ namespace quaravel.WeChat.SubWindows
 			bool isDianxin = this.chkDianxin.IsChecked.GetValueOrDefault() == true && this.chkDianxin.IsChecked != null;
 			bool isLiantong = this.chkLiantong.IsChecked.GetValueOrDefault() == true && this.chkLiantong.IsChecked != null;
 			bool isYidong = this.chkYidong.IsChecked.GetValueOrDefault() == true && this.chkYidong.IsChecked != null;
-            if (Convert.ToInt32(this.Operating_Interval_Min.Text) > 10000)
+            int requested;
+            if (!int.TryParse(this.Operating_Interval_Min.Text, out requested))
+            {
+                MsgBox.Show(MsgBoxType.Info, this, "请填写取号码段数量。");
+                return;
+            }
+            if (requested > 10000)
             {
                 this.Operating_Interval_Min.Text = "10000";
             }
@@ -188,7 +194,7 @@ namespace quaravel.WeChat.SubWindows
                 {
                     count = 10000;
                 }
-				int times = count / 100;
+				int times = Math.Max(1, count / 100);
 				if (times > 30)
 				{
 					times = 30;
@@ -204,7 +210,8 @@ namespace quaravel.WeChat.SubWindows
 						Province = dr["province"].ToString(),
 						City = dr["city"].ToString()
 					}).ToList<Mobile>();
-					segments.AddRange(collection);
+					// A segment drawn twice would give the same numbers twice, so it is taken once.
+					segments.AddRange(collection.FindAll(m => !segments.Exists(t => t.Num == m.Num)));
 				}
 				List<Mobile> result = this.ShengCheng(this.txtSet.Text.Trim(), segments);
 				if (result != null)
@@ -227,7 +234,8 @@ namespace quaravel.WeChat.SubWindows
 				MsgBox.Show(MsgBoxType.Info, this, "生成表达式不正确，请重新输入。");
 				return null;
 			}
-			if (Regex.Matches(expression, @"\[(.*?)\]").Count != 4)
+			List<List<string>> digits = Regex.Matches(expression, @"\[(.*?)\]").Cast<Match>().Select(m => ExpandGroup(m.Groups[1].Value)).ToList();
+			if (digits.Count != 4 || digits.Exists(t => t.Count == 0))
 			{
                 MsgBox.Show(MsgBoxType.Info, this, "生成表达式不正确，请重新输入。");
 				return null;
@@ -238,13 +246,20 @@ namespace quaravel.WeChat.SubWindows
 				return null;
 			}
 			List<Mobile> list = new List<Mobile>();
-			Random random = new Random();
 			foreach (Mobile item in haomaList)
 			{
 				Hashtable used = new Hashtable();
-				for (int i = 0; i < count / haomaList.Count; i++)
+				// The segments share count; the first count % haomaList.Count of them take one more.
+				int share = count / haomaList.Count + (haomaList.IndexOf(item) < count % haomaList.Count ? 1 : 0);
+				for (int i = 0; i < share; i++)
 				{
-					string suffix = random.Next(0, 9999).ToString().PadLeft(4, '0');
+					// The i-th suffix of the expression's sequence, the last group turning fastest;
+					// past the last one the sequence starts again and the repeats are skipped.
+					string suffix = "";
+					for (int n = i, d = 3; d >= 0; n /= digits[d].Count, d--)
+					{
+						suffix = digits[d][n % digits[d].Count] + suffix;
+					}
 					if (!used.ContainsValue(suffix))
 					{
 						used.Add(suffix, suffix);
@@ -259,6 +274,29 @@ namespace quaravel.WeChat.SubWindows
 				}
 			}
 			return list;
+		}
+
+		/// <summary>
+		/// The digits of one group of the expression, in order: "x-y" gives x to y, "a,b,c" gives a,
+		/// b and c. Empty when the group is neither.
+		/// </summary>
+		private static List<string> ExpandGroup(string group)
+		{
+			List<string> digits = new List<string>();
+			foreach (string part in group.Split(','))
+			{
+				string[] range = part.Split('-');
+				int from, to;
+				if (range.Length > 2 || !int.TryParse(range[0], out from) || !int.TryParse(range[range.Length - 1], out to) || from < 0 || to > 9 || from > to)
+				{
+					return new List<string>();
+				}
+				for (int d = from; d <= to; d++)
+				{
+					digits.Add(d.ToString());
+				}
+			}
+			return digits;
 		}
 
 		private void BindData()
