@@ -19,8 +19,9 @@ namespace quaravel.WeChat.Core.UI
 			AccountService.GroupsChange += new DelegateItemChange(this.AccountService_GroupsChange);
 		}
 
-		~AccountGroupManagementWindow()
+		protected override void OnClosed(EventArgs e)
 		{
+			base.OnClosed(e);
 			AccountService.GroupsChange -= new DelegateItemChange(this.AccountService_GroupsChange);
 		}
 
@@ -72,11 +73,6 @@ namespace quaravel.WeChat.Core.UI
 			});
 			RemoveAll.Click += new RoutedEventHandler(delegate(object sender, RoutedEventArgs e)
 			{
-				if (Groups.SelectedItems.Count == 0)
-				{
-					MsgBox.Show(MsgBoxType.Info, this, "请选择要删除的分组");
-					return;
-				}
 				if (MsgBox.Show(MsgBoxType.Question, this, "是否删除所有分组？") == MessageBoxResult.Yes)
 				{
 					AccountService.EmptyGroup(MsgBox.Show(MsgBoxType.Question, this, "是否保留所有账号？\n选择“是”则会将所有账号放入“未分组”中\n选择“否”则会删除所有账号") == MessageBoxResult.Yes);
