@@ -28,6 +28,9 @@ namespace UI.Pages
             Time_AdvStatus.IsEnabled = true;
             Time_AdvStatus.Tick += Time_Adv_Tick;
             Time_AdvStatus.Start();
+            // The timer runs only while the page is shown.
+            Loaded += (sender, e) => Time_AdvStatus.Start();
+            Unloaded += (sender, e) => Time_AdvStatus.Stop();
             // Command mode sets WindowSreenStyle to true and clipboard mode sets it to false.
             this.rdo_Screen_Command.Click += new RoutedEventHandler((sender, e) => {
                 Core.SettingService.SoftSetting.Setting.WindowSreenStyle = true;
@@ -76,8 +79,8 @@ namespace UI.Pages
                  var ss = DateTime.Now;
                  // Polls once a second for up to 120 seconds. Binding is called again on each pass
                  // because the emulator may not accept it until it has booted. The loop stops
-                 // early once the launcher page is in front. On timeout it simply ends, and the
-                 // preview and log lines below still run.
+                 // early once the launcher page is in front. On timeout it simply ends, the
+                 // preview still runs and the log says the start timed out.
                  while (true)
                  {
                      if ((DateTime.Now - ss).TotalSeconds > 120)
@@ -91,7 +94,7 @@ namespace UI.Pages
                  }
 
                  RefImg();
-                 OutLog("虚拟机启动成功！");
+                 OutLog(FuncLib.TemService.XiaoYaoService.CheckCurentPageName("com.android.launcher3.Launcher") ? "虚拟机启动成功！" : "虚拟机启动超时");
              })).Start();
         }
 
@@ -148,7 +151,7 @@ namespace UI.Pages
                     }
 
                     RefImg();
-                    OutLog("虚拟机启动成功！");
+                    OutLog(FuncLib.TemService.XiaoYaoService.CheckCurentPageName("com.android.launcher3.Launcher") ? "虚拟机启动成功！" : "虚拟机启动超时");
                 }
                 OutLog("正在检查虚拟机分辨率设置");
                 // When this check returns false, the emulator is stopped, the resolution is
@@ -191,17 +194,18 @@ namespace UI.Pages
                     OutLog("微信未安装");
                     OutLog("正在为您安装微信...");
                     WeChatService.SetupWeChatApk();
-                    // This wait has no time limit. It re-checks every second until the install is
-                    // reported and does not return before that.
+                    // This re-checks every second until the install is reported, for up to 120
+                    // seconds.
+                    var ss = DateTime.Now;
                     while (true)
                     {
-                        if (WeChatService.CheckWeChatApkInstall())
+                        if (WeChatService.CheckWeChatApkInstall() || (DateTime.Now - ss).TotalSeconds > 120)
                         {
                             break;
                         }
                         System.Threading.Thread.Sleep(1000);
                     }
-                    OutLog("微信安装完成");
+                    OutLog(WeChatService.CheckWeChatApkInstall() ? "微信安装完成" : "微信安装失败");
                 }
                 else
                 {
@@ -273,15 +277,16 @@ namespace UI.Pages
                     OutLog("微信未安装");
                     OutLog("正在为您安装微信...");
                     WeChatService.SetupWeChatApk();
+                    var ss = DateTime.Now;
                     while (true)
                     {
-                        if (WeChatService.CheckWeChatApkInstall())
+                        if (WeChatService.CheckWeChatApkInstall() || (DateTime.Now - ss).TotalSeconds > 120)
                         {
                             break;
                         }
                         System.Threading.Thread.Sleep(1000);
                     }
-                    OutLog("微信安装完成");
+                    OutLog(WeChatService.CheckWeChatApkInstall() ? "微信安装完成" : "微信安装失败");
                 }
                 else
                 {
