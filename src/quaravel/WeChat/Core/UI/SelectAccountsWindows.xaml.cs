@@ -7,24 +7,22 @@ using Core.AccountService;
 
 namespace quaravel.WeChat.Core.UI
 {
-	public partial class SelectAccountsWindows : System.Windows.Window
+	public partial class SelectAccountsWindows : Window
 	{
 		private List<AccountItem_Check> AllList = new List<AccountItem_Check>();
 
 		public SelectAccountsWindows()
 		{
 			this.InitializeComponent();
-			this.Groups.SelectionChanged += delegate(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+			this.Groups.SelectionChanged += delegate(object sender, SelectionChangedEventArgs e)
 			{
-				this.AllList = new List<AccountItem>(AccountService.GetAccount_ByGroup(this.GetSelectedGroupID())).ConvertAll<AccountItem_Check>((AccountItem t) => new AccountItem_Check(t));
+				this.AllList = new List<AccountItem>(AccountService.GetAccount_ByGroup(this.GetSelectedGroupID())).ConvertAll(t => new AccountItem_Check(t));
 				this.Accounts.ItemsSource = this.AllList;
-				this.SelectAll.IsChecked = new bool?(false);
+				this.SelectAll.IsChecked = false;
 			};
-			this.SelectAll.Click += delegate(object sender, System.Windows.RoutedEventArgs e)
+			this.SelectAll.Click += delegate(object sender, RoutedEventArgs e)
 			{
-				bool? isChecked = this.SelectAll.IsChecked;
-				bool value = true;
-				if (isChecked.GetValueOrDefault() == value & isChecked != null)
+				if (this.SelectAll.IsChecked == true)
 				{
 					for (int i = 0; i < this.AllList.Count; i++)
 					{
@@ -37,13 +35,13 @@ namespace quaravel.WeChat.Core.UI
 					this.AllList[j].IsSelected = false;
 				}
 			};
-			this.Accept.Click += delegate(object sender, System.Windows.RoutedEventArgs e)
+			this.Accept.Click += delegate(object sender, RoutedEventArgs e)
 			{
-				this.DialogResult = new bool?(true);
+				this.DialogResult = true;
 			};
-			this.Cancel.Click += delegate(object sender, System.Windows.RoutedEventArgs e)
+			this.Cancel.Click += delegate(object sender, RoutedEventArgs e)
 			{
-				this.DialogResult = new bool?(false);
+				this.DialogResult = false;
 			};
 		}
 
@@ -69,11 +67,11 @@ namespace quaravel.WeChat.Core.UI
 
 		private void SelectItem_Click(object sender, RoutedEventArgs e)
 		{
-			if (!(sender as System.Windows.Controls.CheckBox).IsChecked.Value)
+			if (!(sender as CheckBox).IsChecked.Value)
 			{
 				if (this.SelectAll.IsChecked.Value)
 				{
-					this.SelectAll.IsChecked = new bool?(false);
+					this.SelectAll.IsChecked = false;
 				}
 			}
 		}
@@ -82,7 +80,7 @@ namespace quaravel.WeChat.Core.UI
 		{
 			AccountGroup accountGroup = (AccountGroup)this.Groups.SelectedItem;
 			Guid groupId;
-			if ((object)accountGroup != null)
+			if (accountGroup != null)
 			{
 				groupId = accountGroup.ID;
 			}
@@ -103,7 +101,7 @@ namespace quaravel.WeChat.Core.UI
 			base.Close();
 		}
 
-		private void Accounts_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+		private void Accounts_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 		}
 	}
