@@ -78,7 +78,7 @@ namespace quaravel.WeChat.SubWindows
 			{
 				list.Add(mobile.Num);
 			}
-			File.AppendAllText(Path.Combine(Environment.CurrentDirectory, "mobile.txt"), string.Join("\r\n", list.ToArray()), Encoding.UTF8);
+			File.AppendAllText(Path.Combine(Environment.CurrentDirectory, "mobile.txt"), string.Join("\r\n", list), Encoding.UTF8);
 			this.ImportToList(list);
 			base.Close();
 		}
@@ -86,9 +86,9 @@ namespace quaravel.WeChat.SubWindows
 		private void btnChaxun_Click(object sender, RoutedEventArgs e)
 		{
 			this.ListViewHaoduan.ItemsSource = null;
-			bool isDianxin = this.chkDianxin.IsChecked.GetValueOrDefault() == true && this.chkDianxin.IsChecked != null;
-			bool isLiantong = this.chkLiantong.IsChecked.GetValueOrDefault() == true && this.chkLiantong.IsChecked != null;
-			bool isYidong = this.chkYidong.IsChecked.GetValueOrDefault() == true && this.chkYidong.IsChecked != null;
+			bool isDianxin = this.chkDianxin.IsChecked == true;
+			bool isLiantong = this.chkLiantong.IsChecked == true;
+			bool isYidong = this.chkYidong.IsChecked == true;
             if (!isDianxin && !isLiantong && !isYidong)
             {
                 MsgBox.Show(MsgBoxType.Info, this, "请选择一个运营商");
@@ -116,24 +116,24 @@ namespace quaravel.WeChat.SubWindows
 				Telecom = dr["telecom"].ToString(),
 				Province = dr["province"].ToString(),
 				City = dr["city"].ToString()
-			}).ToList<Mobile>();
+			}).ToList();
 			this.ListViewHaoduan.ItemsSource = itemsSource;
 		}
 
 		private void btnShengCheng_Click(object sender, RoutedEventArgs args)
 		{
-			bool isDianxin = this.chkDianxin.IsChecked.GetValueOrDefault() == true && this.chkDianxin.IsChecked != null;
-			bool isLiantong = this.chkLiantong.IsChecked.GetValueOrDefault() == true && this.chkLiantong.IsChecked != null;
-			bool isYidong = this.chkYidong.IsChecked.GetValueOrDefault() == true && this.chkYidong.IsChecked != null;
+			bool isDianxin = this.chkDianxin.IsChecked == true;
+			bool isLiantong = this.chkLiantong.IsChecked == true;
+			bool isYidong = this.chkYidong.IsChecked == true;
             int requested;
-            if (!int.TryParse(this.Operating_Interval_Min.Text, out requested))
+            if (!int.TryParse(this.txtCount.Text, out requested))
             {
                 MsgBox.Show(MsgBoxType.Info, this, "请填写取号码段数量。");
                 return;
             }
             if (requested > 10000)
             {
-                this.Operating_Interval_Min.Text = "10000";
+                this.txtCount.Text = "10000";
             }
 			if (!isDianxin && !isLiantong && !isYidong)
 			{
@@ -150,7 +150,7 @@ namespace quaravel.WeChat.SubWindows
 					return;
 				}
 				List<Mobile> haomaList = (from Mobile dr in this.ListViewHaoduan.SelectedItems
-				select dr).ToList<Mobile>();
+				select dr).ToList();
 				List<Mobile> list = this.ShengCheng(this.txtSet.Text.Trim(), haomaList);
 				if (list != null)
 				{
@@ -160,7 +160,7 @@ namespace quaravel.WeChat.SubWindows
 			}
 			else
 			{
-				if (this.Operating_Interval_Min.Text == "")
+				if (this.txtCount.Text == "")
 				{
 					MsgBox.Show(MsgBoxType.Info, this, "请填写取号码段数量。");
 					return;
@@ -188,7 +188,7 @@ namespace quaravel.WeChat.SubWindows
 					where = " WHERE " + where;
 				}
 				int total = MobileService.QueryCount("SELECT COUNT(*) FROM `t_telnum`" + where);
-				int count = Convert.ToInt32(this.Operating_Interval_Min.Text);
+				int count = Convert.ToInt32(this.txtCount.Text);
 				List<Mobile> segments = new List<Mobile>();
                 if (count > 10000)
                 {
@@ -209,7 +209,7 @@ namespace quaravel.WeChat.SubWindows
 						Telecom = dr["telecom"].ToString(),
 						Province = dr["province"].ToString(),
 						City = dr["city"].ToString()
-					}).ToList<Mobile>();
+					}).ToList();
 					// A segment drawn twice would give the same numbers twice, so it is taken once.
 					segments.AddRange(collection.FindAll(m => !segments.Exists(t => t.Num == m.Num)));
 				}
@@ -228,7 +228,7 @@ namespace quaravel.WeChat.SubWindows
 
 		private List<Mobile> ShengCheng(string expression, List<Mobile> haomaList)
 		{
-			int count = Convert.ToInt32(this.Operating_Interval_Min.Text);
+			int count = Convert.ToInt32(this.txtCount.Text);
 			if (string.IsNullOrEmpty(expression))
 			{
 				MsgBox.Show(MsgBoxType.Info, this, "生成表达式不正确，请重新输入。");
