@@ -76,14 +76,14 @@ namespace UI.Pages
              {
                  FuncLib.TemService.XiaoYaoService.Run();
 
-                 var ss = DateTime.Now;
+                 var start = DateTime.Now;
                  // Polls once a second for up to 120 seconds. Binding is called again on each pass
                  // because the emulator may not accept it until it has booted. The loop stops
                  // early once the launcher page is in front. On timeout it simply ends, the
                  // preview still runs and the log says the start timed out.
                  while (true)
                  {
-                     if ((DateTime.Now - ss).TotalSeconds > 120)
+                     if ((DateTime.Now - start).TotalSeconds > 120)
                      {
                          break;
                      }
@@ -137,10 +137,10 @@ namespace UI.Pages
                     OutLog("检测到你没有启动虚拟机,正在启动虚拟机");
                     FuncLib.TemService.XiaoYaoService.Run();
                     
-                    var ss = DateTime.Now;
+                    var start = DateTime.Now;
                     while (true)
                     {
-                        if ((DateTime.Now - ss).TotalSeconds > 120)
+                        if ((DateTime.Now - start).TotalSeconds > 120)
                         {
                             break;
                         }
@@ -169,10 +169,10 @@ namespace UI.Pages
                     FuncLib.TemService.XiaoYaoService.Run();
                    
 
-                    var ss = DateTime.Now;
+                    var start = DateTime.Now;
                     while (true)
                     {
-                        if ((DateTime.Now - ss).TotalSeconds > 120)
+                        if ((DateTime.Now - start).TotalSeconds > 120)
                         {
                             break;
                         }
@@ -196,10 +196,10 @@ namespace UI.Pages
                     WeChatService.SetupWeChatApk();
                     // This re-checks every second until the install is reported, for up to 120
                     // seconds.
-                    var ss = DateTime.Now;
+                    var start = DateTime.Now;
                     while (true)
                     {
-                        if (WeChatService.CheckWeChatApkInstall() || (DateTime.Now - ss).TotalSeconds > 120)
+                        if (WeChatService.CheckWeChatApkInstall() || (DateTime.Now - start).TotalSeconds > 120)
                         {
                             break;
                         }
@@ -277,10 +277,10 @@ namespace UI.Pages
                     OutLog("微信未安装");
                     OutLog("正在为您安装微信...");
                     WeChatService.SetupWeChatApk();
-                    var ss = DateTime.Now;
+                    var start = DateTime.Now;
                     while (true)
                     {
-                        if (WeChatService.CheckWeChatApkInstall() || (DateTime.Now - ss).TotalSeconds > 120)
+                        if (WeChatService.CheckWeChatApkInstall() || (DateTime.Now - start).TotalSeconds > 120)
                         {
                             break;
                         }
