@@ -98,8 +98,8 @@ namespace UI.Pages
             // If no entry matches the saved mode, the combo box is left with no selection.
             foreach (var item in this.SelectMod_Message.Items)
             {
-                var syBind = item as SelectedItemBindEnum<EnumerationSelectMod>;
-                if (syBind.SelectedEnum == Core.SettingService.SoftSetting.Setting.Circle_MsgSelectMod)
+                var bindItem = item as SelectedItemBindEnum<EnumerationSelectMod>;
+                if (bindItem.SelectedEnum == Core.SettingService.SoftSetting.Setting.Circle_MsgSelectMod)
                 {
                     this.SelectMod_Message.SelectedItem = item;
                     break;
@@ -371,9 +371,8 @@ namespace UI.Pages
                 if (!CircleOfFriendsService.isRun)
                 {
                     AccountItem[] AccountList;
-                    var AddAccountUI = new SelectAccountsWindows() { Owner = this.OwnerWindow };
-                    var DlgResult = AddAccountUI.ShowDialog(out AccountList);
-                    if (DlgResult.Value)
+                    var SelectAccountsUI = new SelectAccountsWindows() { Owner = this.OwnerWindow };
+                    if (SelectAccountsUI.ShowDialog(out AccountList).Value)
                     {
                         var newAccounts = new List<AccountItem>(AccountList);
                         // This skips accounts whose ID is already listed. Duplicates inside the
@@ -383,7 +382,7 @@ namespace UI.Pages
                             return !CircleOfFriendsService.AccountList.Exists(ts => p.ID == ts.ID);
                         });
                         CircleOfFriendsService.AccountList.AddRange(
-                            newAccounts.ConvertAll<AccountItem_Status>(t => new AccountItem_Status(t)));
+                            newAccounts.ConvertAll(t => new AccountItem_Status(t)));
 
                         this.RefAllList();
                     }
@@ -476,18 +475,17 @@ namespace UI.Pages
                 dialog.Filter = "图片文件(*.jpeg,*.jpg,*.png,*.bmp,*.gif,*.ico,*.tif,*.tiff)|*.jpeg;*.jpg;*.png;*.bmp;*.gif;*.ico;*.tif;*.tiff";
                 if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    var files = dialog.FileNames;
                     // Only files not already in the library are counted. Picking 12 new files adds
                     // the first 9, and the limit applies to each browse separately.
-                    var xcount=0;
-                    foreach (var item in files)
+                    var added=0;
+                    foreach (var item in dialog.FileNames)
                     {
                         if (!CircleOfFriendsService.ImgList.Contains(item))
                         {
                             CircleOfFriendsService.ImgList.Add(item);
-                            xcount++;
+                            added++;
                             //说说最多可以发9张图
-                            if (xcount >= 9)
+                            if (added >= 9)
                             {
                                 break;
                             }
