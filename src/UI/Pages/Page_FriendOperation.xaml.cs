@@ -178,8 +178,6 @@ namespace UI.Pages
                     FriendOperationService.lstFriendInfo.Remove(item);
                 }
                 RefAllList();
-
-                RefAllList();
             };
 
             menu_FriendInfo_Clear.Click += (s, e) =>
@@ -212,14 +210,14 @@ namespace UI.Pages
                 if (!FriendOperationService.isRun)
                 {
 
-                    AccountItem[] Accounts = null;
+                    AccountItem[] SelectedAccounts = null;
 
                     if (new SelectAccountsWindows()
                     {
                         Owner = OwnerWindow,
-                    }.ShowDialog(out Accounts).Value)
+                    }.ShowDialog(out SelectedAccounts).Value)
                     {
-                        List<AccountItem> lstAccounts = new List<AccountItem>(Accounts);
+                        List<AccountItem> lstAccounts = new List<AccountItem>(SelectedAccounts);
 
                         // This drops accounts whose ID is already imported. Duplicates within the
                         // new selection itself are kept.
@@ -357,7 +355,7 @@ namespace UI.Pages
                 return;
             }
 
-            ((Motheds.GetVisuals(MainGrid)).ToList()).ForEach(item =>
+            Motheds.GetVisuals(MainGrid).ToList().ForEach(item =>
             {
                 // Inputs are disabled during a run. Start is re-enabled afterwards because it acts
                 // as the stop button.
