@@ -199,17 +199,17 @@ namespace UI.Pages
                         return;
                     }
                     GUIDstring SelList = (GUIDstring)lb_FunOperation.SelectedItems[0];
-                    string InputRStr = InputBox.Show(InputBox.InputBoxMode.Textbox, OwnerWindow, "请输入消息", SelList.String);
-                    if (!string.IsNullOrWhiteSpace(InputRStr))
+                    string NewString = InputBox.Show(InputBox.InputBoxMode.Textbox, OwnerWindow, "请输入消息", SelList.String);
+                    if (!string.IsNullOrWhiteSpace(NewString))
                     {
-                        lst_FunOperation.Find(p => p.Guid == SelList.Guid).String = InputRStr;
+                        lst_FunOperation.Find(p => p.Guid == SelList.Guid).String = NewString;
                         RefAllList();
                     }
                 }; //修改消息事件
 
             this.btn_SetStartLocation.Click += (sender, e) =>
                 {
-                    List<AccountItem_Status> SelList = new List<AccountItem_Status>(this.Accounts.SelectedItems.Cast<AccountItem_Status>().ToArray());
+                    List<AccountItem_Status> SelList = new List<AccountItem_Status>(this.Accounts.SelectedItems.Cast<AccountItem_Status>());
                     if (SelList.Count == 0)
                     {
                         return;
@@ -266,7 +266,7 @@ namespace UI.Pages
                     }
                     if (MsgBox.Show(MsgBoxType.YesNo, OwnerWindow, "是否删除选中消息") == MessageBoxResult.Yes)
                     {
-                        foreach (var item in new List<GUIDstring>(lb_FunOperation.SelectedItems.Cast<GUIDstring>().ToArray()))
+                        foreach (var item in new List<GUIDstring>(lb_FunOperation.SelectedItems.Cast<GUIDstring>()))
                         {
                             lst_FunOperation.Remove(item);
                         }
@@ -303,12 +303,11 @@ namespace UI.Pages
                         Owner = OwnerWindow,
                     };
                     AccountItem[] TempAccountList;
-                    bool? outDialog = TempWindow.ShowDialog(out TempAccountList);
-                    if (outDialog.Value)
+                    if (TempWindow.ShowDialog(out TempAccountList).Value)
                     {
                         List<AccountItem> OutAccountList = new List<AccountItem>(TempAccountList);
                         OutAccountList = OutAccountList.FindAll(t => !ShareCollectionService.AccountList.Exists(ts => t.ID == ts.ID));
-                        ShareCollectionService.AccountList.AddRange(OutAccountList.ConvertAll<AccountItem_Status>(t => new AccountItem_Status(t)));
+                        ShareCollectionService.AccountList.AddRange(OutAccountList.ConvertAll(t => new AccountItem_Status(t)));
                         RefAllList();
                     }
                 }; //导入账号事件
@@ -325,7 +324,7 @@ namespace UI.Pages
                     }
                     if (MsgBox.Show(MsgBoxType.YesNo, OwnerWindow, "是否删除选中账号") == MessageBoxResult.Yes)
                     {
-                        foreach (var item in new List<AccountItem_Status>(this.Accounts.SelectedItems.Cast<AccountItem_Status>().ToArray()))
+                        foreach (var item in new List<AccountItem_Status>(this.Accounts.SelectedItems.Cast<AccountItem_Status>()))
                         {
                             ShareCollectionService.AccountList.Remove(item);
                         }
@@ -360,7 +359,7 @@ namespace UI.Pages
         {
             if (Thread.CurrentThread != this.Dispatcher.Thread)
             {
-                this.Dispatcher.Invoke(new Action<bool>(RunStatusChange), new object[] { NowRunStatus });
+                this.Dispatcher.Invoke(new Action<bool>(RunStatusChange), NowRunStatus);
                 return;
             }
             this.MainGrid.GetVisuals().ToList().ForEach(p =>
