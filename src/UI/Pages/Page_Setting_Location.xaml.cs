@@ -94,9 +94,9 @@ namespace UI.Pages
                 lstb_FindResult.Items.Clear();
                 if (txt_Input.Text.Length >= 2)
                 {
-                    string Address = Network.GetUrlText("http://api.map.baidu.com/place/v2/suggestion?query=" + HttpUtility.UrlEncode(txt_Input.Text) + "&region=全国&output=json&ak=YOUR_BAIDU_MAP_AK", Encoding.UTF8, 15);
+                    string ResponseText = Network.GetUrlText("http://api.map.baidu.com/place/v2/suggestion?query=" + HttpUtility.UrlEncode(txt_Input.Text) + "&region=全国&output=json&ak=YOUR_BAIDU_MAP_AK", Encoding.UTF8, 15);
                     // JSON解析
-                    LocationInfo locationInfo = JsonConvert.DeserializeObject<LocationInfo>(Address);
+                    LocationInfo locationInfo = JsonConvert.DeserializeObject<LocationInfo>(ResponseText);
 
                     // Builds "city-district-name" and drops empty parts with their dashes. City
                     // "A", district "B", name "C" gives "A-B-C". An empty district gives "C",
