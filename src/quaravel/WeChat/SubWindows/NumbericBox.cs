@@ -8,7 +8,6 @@ namespace quaravel.WeChat.SubWindows
     public class NumbericBox : TextBox
     {
         public NumbericBox()
-            : base()
         {
             this.AddHandler(DataObject.PastingEvent, new DataObjectPastingEventHandler(NumbericBox_Pasting));
             this.PreviewKeyDown += new KeyEventHandler(NumbericBox_PreviewKeyDown);
@@ -84,12 +83,12 @@ namespace quaravel.WeChat.SubWindows
             }
         }
 
-        public static bool isNumberic(string _string)
+        public static bool isNumberic(string text)
         {
-            if (string.IsNullOrEmpty(_string))
+            if (string.IsNullOrEmpty(text))
                 return false;
 
-            foreach (char c in _string)
+            foreach (char c in text)
             {
                 if (!char.IsDigit(c))
                     return false;
